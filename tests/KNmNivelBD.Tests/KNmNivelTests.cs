@@ -1,8 +1,11 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Reflection;
 using System.ServiceModel;
+using System.Threading;
 using KNmNivelBD;
+using KNmNivelBD.ServiceReference;
 using KNmNivelWCF;
 using Xunit;
 
@@ -16,6 +19,25 @@ namespace KNmNivelBD.Tests
         public void Dispose()
         {
             Host.Close();
+        }
+    }
+
+    public class ServidorLento : ServidorKNmNivel, IKNmNivelWCF
+    {
+        public static int vlrEscrituras;
+
+        object IKNmNivelWCF.AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
+        {
+            Interlocked.Increment(ref vlrEscrituras);
+            Thread.Sleep(1500);
+            return AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+        }
+
+        int IKNmNivelWCF.EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
+        {
+            Interlocked.Increment(ref vlrEscrituras);
+            Thread.Sleep(1500);
+            return EjecutarSQL(pDataIN, out pDataOUT, out pStError);
         }
     }
 
@@ -106,6 +128,35 @@ namespace KNmNivelBD.Tests
             Assert.Equal(new object[] { "select 1", 5 }, (object[])objDatos);
             Assert.Equal(1, objNivel.EjecutarSQL(new object[] { "" }, out objDatos, out pStError));
             Assert.Equal("La sentencia esta vacia", pStError);
+        }
+
+        [Fact]
+        public void TiempoAgotado_NoRepiteLaEscritura()
+        {
+            ServiceHost objHost = new ServiceHost(typeof(ServidorLento));
+            objHost.AddServiceEndpoint(typeof(IKNmNivelWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:18091/IKNmNivelWCF");
+            objHost.Open();
+            try
+            {
+                KNmNivel objNivel = new KNmNivel();
+                FieldInfo objCanal = typeof(KNmNivel).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance);
+                object objDatos;
+                string pStError;
+                int vlrErrores;
+                object objPropietario = "";
+                objNivel.Set_Appserver("localhost", "18091");
+                objNivel.ProgramLogin(new object[] { "ana", "secreta" }, out objDatos, out pStError);
+                ((IContextChannel)objCanal.GetValue(objNivel)).OperationTimeout = TimeSpan.FromMilliseconds(500);
+                Assert.Throws<COMException>(() => objNivel.EjecutarSQL(new object[] { "insert" }, out objDatos, out pStError));
+                ((IContextChannel)objCanal.GetValue(objNivel)).OperationTimeout = TimeSpan.FromMilliseconds(500);
+                Assert.Throws<COMException>(() => objNivel.AS_ApplyUpdates("pvLento", new byte[] { 1 }, 0, out vlrErrores, ref objPropietario));
+                Thread.Sleep(500);
+                Assert.Equal(2, ServidorLento.vlrEscrituras);
+            }
+            finally
+            {
+                objHost.Close();
+            }
         }
 
         [Fact]

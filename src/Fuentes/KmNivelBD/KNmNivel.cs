@@ -56,15 +56,9 @@ namespace KNmNivelBD
                 }
                 else { return ret; } 
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                ret = com.AS_ApplyUpdates(ProviderName, Delta, (int)MaxErrors, out ErrorCount, ref OwnerData);
-                if (ret == null)
-                {
-                    return System.DBNull.Value;
-                }
-                else { return ret; }
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -468,13 +462,9 @@ namespace KNmNivelBD
                 pDataOUT = objAux;
                 return vlrRetorno;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                object[] objAux = (object[])pDataIN;
-                int vlrRetorno = com.EjecutarSQL(objAux, out objAux, out pStError);
-                pDataOUT = objAux;
-                return vlrRetorno;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
