@@ -148,7 +148,6 @@ namespace KNmNivelBD.Tests
                 objNivel.ProgramLogin(new object[] { "ana", "secreta" }, out objDatos, out pStError);
                 ((IContextChannel)objCanal.GetValue(objNivel)).OperationTimeout = TimeSpan.FromMilliseconds(500);
                 Assert.Throws<COMException>(() => objNivel.EjecutarSQL(new object[] { "insert" }, out objDatos, out pStError));
-                ((IContextChannel)objCanal.GetValue(objNivel)).OperationTimeout = TimeSpan.FromMilliseconds(500);
                 Assert.Throws<COMException>(() => objNivel.AS_ApplyUpdates("pvLento", new byte[] { 1 }, 0, out vlrErrores, ref objPropietario));
                 Thread.Sleep(500);
                 Assert.Equal(2, ServidorLento.vlrEscrituras);
