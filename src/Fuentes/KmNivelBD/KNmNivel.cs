@@ -10,7 +10,7 @@ namespace KNmNivelBD
     [ClassInterface(ClassInterfaceType.AutoDual)]
     [Guid("6FD15055-7ADA-446F-AF1C-0DE6BB1A8E5D")]
     [ProgId("KNmNivelBD.KNmNivel")]
-    public class KNmNivel : IKNmNivel, global::Midas.IAppServer, IDisposable
+    public class KNmNivel : IKNmNivel, IAppServer, IDisposable
     {
 
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
@@ -35,7 +35,7 @@ namespace KNmNivelBD
             object ret;
             try
             {
-                ret =  com.AS_ApplyUpdates(ProviderName, Delta, (int)MaxErrors, out ErrorCount, ref  OwnerData);
+                ret =  com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref  OwnerData);
                 if (ret == null)
                 {
                     return System.DBNull.Value;
@@ -49,7 +49,7 @@ namespace KNmNivelBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                ret = com.AS_ApplyUpdates(ProviderName, Delta, (int)MaxErrors, out ErrorCount, ref OwnerData);
+                ret = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (ret == null)
                 {
                     return System.DBNull.Value;
@@ -84,7 +84,7 @@ namespace KNmNivelBD
             object ret;
             try
             {
-                ret = com.AS_GetRecords(ProviderName, (int)Count, out RecsOut, (int)Options, CommandText, ref objAux, ref OwnerData);
+                ret = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objAux, ref OwnerData);
                 Params = "";
                 return ret;
             }
@@ -95,14 +95,14 @@ namespace KNmNivelBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                ret = com.AS_GetRecords(ProviderName, (int)Count, out RecsOut, (int)Options, CommandText, ref objAux, ref OwnerData);
+                ret = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objAux, ref OwnerData);
                 Params = "";
                 return ret;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                ret = com.AS_GetRecords(ProviderName, (int)Count, out RecsOut, (int)Options, CommandText, ref objAux, ref OwnerData);
+                ret = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objAux, ref OwnerData);
                 Params = "";
                 return ret;
             }
@@ -199,7 +199,7 @@ namespace KNmNivelBD
         {
             try
             {
-                return com.AS_RowRequest(ProviderName, Row, (int)RequestType, ref OwnerData);
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException fe)
             {
@@ -208,7 +208,7 @@ namespace KNmNivelBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_RowRequest(ProviderName, Row, (int)RequestType, ref OwnerData);
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException ex)
             {
