@@ -319,8 +319,7 @@ namespace KNmNivelBD
         {
             try
             {
-                DateTime vlrRetorno = com.BuscarFechaServidor();
-                return vlrRetorno;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException fe)
             {
@@ -395,8 +394,7 @@ namespace KNmNivelBD
             try
             {
                 object[] objAux = (object[])pDataIN;
-                int ret = com.GenerarRMT(objAux);
-                return ret;
+                return com.GenerarRMT(objAux);
             }
             catch (FaultException fe)
             {
