@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Reflection;
@@ -43,6 +44,9 @@ namespace KNmNivelBD.Tests
 
     public class KNmNivelTests : IClassFixture<ServidorFixture>
     {
+        // Mono's net.tcp listener can lose a new connection while it closes another session of the same host, and that
+        // client then waits without end: no connection is let go, so sessions end only when their host closes.
+        static readonly List<KNmNivel> gConexiones = new List<KNmNivel>();
         readonly ServidorFixture gServidor;
 
         public KNmNivelTests(ServidorFixture pServidor)
@@ -53,6 +57,7 @@ namespace KNmNivelBD.Tests
         static KNmNivel Conectar(string pStClave)
         {
             KNmNivel objNivel = new KNmNivel();
+            gConexiones.Add(objNivel);
             objNivel.Set_Appserver("localhost", ServidorFixture.Puerto.ToString());
             object objDatos;
             string pStError;
@@ -64,6 +69,7 @@ namespace KNmNivelBD.Tests
         public void ProgramLogin_AceptaUsuarioYRechazaClaveVacia()
         {
             KNmNivel objNivel = new KNmNivel();
+            gConexiones.Add(objNivel);
             objNivel.Set_Appserver("localhost", ServidorFixture.Puerto.ToString());
             object objDatos;
             string pStError;
