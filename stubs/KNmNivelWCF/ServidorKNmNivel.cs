@@ -24,7 +24,12 @@ namespace KNmNivelWCF
 
         public static ServiceHost Abrir(int pPuerto)
         {
-            ServiceHost objHost = new ServiceHost(typeof(ServidorKNmNivel));
+            return Abrir(typeof(ServidorKNmNivel), pPuerto);
+        }
+
+        public static ServiceHost Abrir(Type pServicio, int pPuerto)
+        {
+            ServiceHost objHost = new ServiceHost(pServicio);
             objHost.AddServiceEndpoint(typeof(IKNmNivelWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + pPuerto + "/IKNmNivelWCF");
             objHost.Open();
             return objHost;

@@ -139,9 +139,7 @@ namespace KNmNivelBD.Tests
         [Fact]
         public void TiempoAgotado_NoRepiteLaEscritura()
         {
-            ServiceHost objHost = new ServiceHost(typeof(ServidorLento));
-            objHost.AddServiceEndpoint(typeof(IKNmNivelWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:18091/IKNmNivelWCF");
-            objHost.Open();
+            ServiceHost objHost = ServidorKNmNivel.Abrir(typeof(ServidorLento), 18091);
             try
             {
                 KNmNivel objNivel = new KNmNivel();
