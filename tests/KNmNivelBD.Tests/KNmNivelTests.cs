@@ -54,11 +54,17 @@ namespace KNmNivelBD.Tests
             gServidor = pServidor;
         }
 
-        static KNmNivel Conectar(string pStClave)
+        static KNmNivel Nuevo(int pPuerto)
         {
             KNmNivel objNivel = new KNmNivel();
             gConexiones.Add(objNivel);
-            objNivel.Set_Appserver("localhost", ServidorFixture.Puerto.ToString());
+            objNivel.Set_Appserver("localhost", pPuerto.ToString());
+            return objNivel;
+        }
+
+        static KNmNivel Conectar(string pStClave)
+        {
+            KNmNivel objNivel = Nuevo(ServidorFixture.Puerto);
             object objDatos;
             string pStError;
             objNivel.ProgramLogin(new object[] { "ana", pStClave }, out objDatos, out pStError);
@@ -68,9 +74,7 @@ namespace KNmNivelBD.Tests
         [Fact]
         public void ProgramLogin_AceptaUsuarioYRechazaClaveVacia()
         {
-            KNmNivel objNivel = new KNmNivel();
-            gConexiones.Add(objNivel);
-            objNivel.Set_Appserver("localhost", ServidorFixture.Puerto.ToString());
+            KNmNivel objNivel = Nuevo(ServidorFixture.Puerto);
             object objDatos;
             string pStError;
             Assert.Equal(0, objNivel.ProgramLogin(new object[] { "ana", "secreta" }, out objDatos, out pStError));
@@ -142,13 +146,12 @@ namespace KNmNivelBD.Tests
             ServiceHost objHost = ServidorKNmNivel.Abrir(typeof(ServidorLento), 18091);
             try
             {
-                KNmNivel objNivel = new KNmNivel();
+                KNmNivel objNivel = Nuevo(18091);
                 FieldInfo objCanal = typeof(KNmNivel).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance);
                 object objDatos;
                 string pStError;
                 int vlrErrores;
                 object objPropietario = "";
-                objNivel.Set_Appserver("localhost", "18091");
                 objNivel.ProgramLogin(new object[] { "ana", "secreta" }, out objDatos, out pStError);
                 ((IContextChannel)objCanal.GetValue(objNivel)).OperationTimeout = TimeSpan.FromMilliseconds(500);
                 Assert.Throws<COMException>(() => objNivel.EjecutarSQL(new object[] { "insert" }, out objDatos, out pStError));
